@@ -1,5 +1,8 @@
 using UnityEngine;
 
+public delegate bool IsValidDie(DieState die);
+public delegate void DraggedDie(DieState subject, DieState target);
+
 public class DraggableDice : DraggableObject {
 	/// <summary>
 	/// These hide the base delegates. Start wraps them so the base only accepts objects carrying a

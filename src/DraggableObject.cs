@@ -4,6 +4,13 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Linq;
 
+public delegate bool IsValidSubject(GameObject subject);
+public delegate bool IsValidTarget(GameObject subject, GameObject target);
+public delegate void DraggedObject(GameObject subject, GameObject target);
+public delegate Vector3 GetSubjectPosition(GameObject subject);
+public delegate Transform[] GetTransform(GameObject subject, GameObject target);
+public delegate void Cancel(GameObject subject, bool dragged);
+
 /// <summary>
 /// While the left button is held, draws a line from a clicked subject to the pointer and marks
 /// valid targets with indicators. On release it calls callback or cancel. By default the delegates

@@ -1,6 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 
+public delegate bool Check();
+
 public class EscapeMenu : MonoBehaviour {
 	GameObject menu;
     DiceManager dm;

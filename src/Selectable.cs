@@ -1,6 +1,8 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
+public delegate void Callback(DieState state);
+
 [RequireComponent(typeof(DieState))]
 public class Selectable : MonoBehaviour {
 	
