@@ -59,11 +59,6 @@ public static class Game
         }
     }
 
-    public static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++) Engine.Step();
-    }
-
     /// <summary>
     /// Runs one command and returns the screen: show, click NAME, drag FROM TO, key escape,
     /// wait SECONDS, set NAME VALUE. A NAME is a button's or object's name, a die's name, player.N or
@@ -271,15 +266,14 @@ public static class Game
         s.AppendLine();
 
         // Texts on screen, a line for each element under a canvas that holds them.
-        foreach (var group in Active().Select(go => go.GetComponent<TextMeshProUGUI>())
-            .Where(t => t != null && t.text != "" && t.GetComponentInParent<Button>() == null && OnScreen(t.transform.position))
-            .GroupBy(t => Group(t.transform)))
-            s.Append("  ").Append(Clean(group.Key.name)).Append(": ").AppendLine(string.Join(" | ", group.Select(t => t.text)));
+        foreach (var group in Active().Where(go => Shown(go) != null && go.GetComponentInParent<Button>() == null && OnScreen(go.transform.position))
+            .GroupBy(go => Group(go.transform)))
+            s.Append("  ").Append(Clean(group.Key.name)).Append(": ").AppendLine(string.Join(" | ", group.Select(Shown)));
 
         var buttons = Buttons();
         if (buttons.Count > 0)
             s.Append("  buttons: ").AppendLine(string.Join(", ", buttons.Select(b => b.name + Label(b.item.gameObject) + (b.item.interactable ? "" : " (off)"))));
-        var sliders = Active().Select(go => go.GetComponent<Slider>()).Where(x => x != null && x.name != "Loading").ToList();
+        var sliders = Active().Select(go => go.GetComponent<Slider>()).Where(x => x != null).ToList();
         if (sliders.Count > 0)
             s.Append("  sliders: ").AppendLine(string.Join(", ", sliders.Select(x => Clean(x.name) + " " + x.value.ToString("0.00", CultureInfo.InvariantCulture))));
         foreach (var panel in Active().Select(go => go.GetComponent<DraggablePanel>()).Where(p => p != null))
@@ -287,6 +281,8 @@ public static class Game
         var puppets = Active().Select(go => go.GetComponent<Puppet>()).Where(p => p != null).ToList();
         if (puppets.Count > 0)
             s.Append("  puppets: ").AppendLine(string.Join(", ", puppets.Select(p => p.name + " at " + p.position + (p.GetComponent<Image>().color.r < 1 ? " (faded)" : ""))));
+        foreach (var die in Active().Select(go => go.GetComponent<DieState>()).Where(d => d != null && d.gameObject.layer == 2 && d.die != null))
+            s.Append("  enlarged ").Append(die.die.name).AppendLine(Describe(die, true));
         foreach (var (name, die) in Dice())
             s.Append("  ").Append(name).Append(name.Contains('.') ? " " + die.die.name : "").AppendLine(Describe(die, duel));
         return s.ToString();
@@ -301,11 +297,21 @@ public static class Game
         return t.gameObject;
     }
 
-    // A button's own texts, e.g. a cost or a label.
+    // A UI text, or the effect an icon shows.
+    static string Shown(GameObject go)
+    {
+        var text = go.GetComponent<TextMeshProUGUI>();
+        if (text != null) return text.text != "" ? text.text : null;
+        var image = go.GetComponent<Image>();
+        return image != null && image.sprite != null && DiceEffectsManager.effectIconSpritesDictionary.ContainsValue(image.sprite) ? image.sprite.name : null;
+    }
+
+    // A button's own texts and icons left to right, e.g. a cost, or a face's damage, armour and effect.
     static string Label(GameObject button)
     {
-        var texts = button.GetComponentsInChildren<TextMeshProUGUI>().Where(t => t.text != "").Select(t => t.text).ToArray();
-        return texts.Length == 0 ? "" : " [" + string.Join(" ", texts) + "]";
+        var shown = button.GetComponentsInChildren<Transform>().Skip(1).Select(t => t.gameObject)
+            .Where(go => Shown(go) != null).OrderBy(go => go.transform.position.x).ThenByDescending(go => go.transform.position.y).Select(Shown).ToArray();
+        return shown.Length == 0 ? "" : " [" + string.Join(" ", shown) + "]";
     }
 
     static string Describe(DieState die, bool duel)

@@ -101,7 +101,7 @@ static class Scenes
 
     static void Splash()
     {
-        var level = Common("02a_City");
+        Common("02a_City");
         var canvas = Canvas("Canvas").transform;
         Text("Name", canvas, 0, 200, "Dice Duel");
         var titleObject = UI("Title", canvas, 0, 0, 1600, 900, typeof(Title));
@@ -228,6 +228,8 @@ static class Scenes
     {
         var blackout = World("Blackout", null, new Vector3(0, 3, 0), typeof(MeshRenderer), typeof(BoxCollider), typeof(ObjectRotator));
         blackout.transform.localScale = new Vector3(20, 0.1f, 12);
+        // A drag across a fifth of the screen turns the die about 90 degrees.
+        blackout.GetComponent<ObjectRotator>().rotateStrength = 500;
         blackout.SetActive(false);
         return blackout;
     }
@@ -315,7 +317,7 @@ static class Scenes
 
     static void LocalDiceSelect()
     {
-        var level = Common("03a_Dueling");
+        Common("03a_Dueling");
         GameObject Side(string name, float x)
         {
             var side = World(name, null, new Vector3(x, 0, 2.5f), typeof(Animator));
@@ -385,15 +387,15 @@ static class Scenes
         var drag = DragLine(true);
         blackout.GetComponent<Clicked>().onClick.AddListener(selection.CloseInspect);
 
-        var buttons = UI("Buttons", canvas, 0, 0, 1600, 900).transform;
+        var buttons = UI("Duel", canvas, 0, 0, 1600, 900).transform;
         var finishRolling = Btn("Finish Rolling", buttons, 0, -150, phase.FinishRolling).gameObject;
         var pass = Btn("Pass", buttons, 700, 0, phase.FinishedAttacking).gameObject;
         var passHighlight = Img("Pass Highlight", buttons, 700, 0, 220, 80).gameObject;
         var separator = Img("Separator", buttons, 0, 0, 1600, 4).gameObject;
         foreach (var hidden in new[] { finishRolling, pass, passHighlight, separator }) hidden.SetActive(false);
         var turn = Text("Turn", buttons, 0, 400);
-        var playerPanel = Img("Player Panel", canvas, -650, -300, 200, 250).transform;
-        var opponentPanel = Img("Opponent Panel", canvas, -650, 300, 200, 250).transform;
+        var playerPanel = Img("Player", canvas, -650, -300, 200, 250).transform;
+        var opponentPanel = Img("Opponent", canvas, -650, 300, 200, 250).transform;
 
         GameObject Indicator(string name, UnityEngine.Events.UnityAction onClick)
         {

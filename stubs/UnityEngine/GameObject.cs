@@ -76,12 +76,13 @@ namespace UnityEngine
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
-        IEnumerable<GameObject> Tree(bool includeInactive)
+        // The object searched from counts whatever its state; below it, inactive children only when asked.
+        IEnumerable<GameObject> Tree(bool includeInactive, bool root = true)
         {
-            if (!includeInactive && !activeInHierarchy) yield break;
+            if (!root && !includeInactive && !activeSelfField) yield break;
             yield return this;
             foreach (var child in _transform.children.ToArray())
-                foreach (var g in child.gameObject.Tree(includeInactive)) yield return g;
+                foreach (var g in child.gameObject.Tree(includeInactive, false)) yield return g;
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();

@@ -80,9 +80,8 @@ namespace UnityEngine
         [Serializable]
         public struct MinMaxCurve
         {
-            public float constantMin, constantMax;
-            public MinMaxCurve(float constant) { constantMin = constantMax = constant; }
-            public float constant { get => constantMax; set => constantMin = constantMax = value; }
+            public float constantMax;
+            public MinMaxCurve(float constant) { constantMax = constant; }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
