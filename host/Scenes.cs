@@ -84,7 +84,7 @@ static class Scenes
         music.musicMixerGroup = musicGroup;
 
         uiSound = Obj("UI Sounds", null, typeof(UISoundManager)).GetComponent<UISoundManager>();
-        Set(uiSound, "sFXMixerGroup", sfxGroup);
+        Set(uiSound, "sFXMixerGroup", sfxGroup, "acceptSound", Load<AudioClip>("Sounds/UI/accept"), "cancelSound", Load<AudioClip>("Sounds/UI/cancel"));
         return level;
     }
 

@@ -90,9 +90,9 @@ public class SettingsManager : MonoBehaviour
 		Color color = Color.black;
 		for (int i = 0; i < 4; i++)
 		{
-			// The parse follows the current culture, and any string with fewer than four
-			// comma-separated parts will throw.
-			color[i] = float.Parse(rgbaArray[i]);
+			// Color.ToString writes a decimal point whatever the culture, so the parse reads it the
+			// same way. Any string with fewer than four comma-separated parts will throw.
+			color[i] = float.Parse(rgbaArray[i], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		return color;
 	}
