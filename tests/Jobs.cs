@@ -74,7 +74,9 @@ public class Jobs : GameTest
         Do("drag City 1500,450");
         Assert.Equal(400, Find("City").transform.localPosition.x, 1);   // half of 2400 less the screen's 1600
         Do("click Options");
-        Assert.True(Object.FindObjectOfType<UISoundManager>().GetComponent<AudioSource>().isPlaying);
+        AudioSource click = Object.FindObjectOfType<UISoundManager>().GetComponent<AudioSource>();
+        Assert.True(click.isPlaying);
+        Assert.Equal("accept", click.clip.name);
     }
 
     [Fact]
