@@ -36,6 +36,9 @@ public class SelectionManager : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
+		// The selection is static, so a new duel clears what the last one left selected.
+		selectedDice.Clear();
+		actionWheelTarget = null;
 	}
 
 	public static void SelectDie(DieState die)

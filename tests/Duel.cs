@@ -79,6 +79,14 @@ public abstract class GameTest : IDisposable
     protected void LocalDuel()
     {
         City();
+        LocalReroll();
+        Do("click Finish Rolling");
+        Until(() => Attacking(PhaseManager.currentTurn), what: "the attack phase");
+    }
+
+    // From the city, a local versus duel up to the reroll after the opening roll.
+    protected static void LocalReroll()
+    {
         Die[] dice = Resources.Load<Opponent>("Opponents/Victor").dice;
         PhaseManager.localP1 = new Player { dice = dice };
         PhaseManager.localP2 = new Player { dice = dice };
@@ -86,8 +94,6 @@ public abstract class GameTest : IDisposable
         PhaseManager.victoryCutscene = null;
         LevelManager.Instance.LoadLevel("03a_Dueling");
         Until(() => PhaseManager.phase == PhaseManager.Phase.MULLIGAN && Active("Finish Rolling"), what: "the reroll");
-        Do("click Finish Rolling");
-        Until(() => Attacking(PhaseManager.currentTurn), what: "the attack phase");
     }
 
     protected static Player Own => PhaseManager.currentTurn;

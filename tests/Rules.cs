@@ -399,12 +399,7 @@ public class Rules : GameTest
     public void Mulligan_RerollsOnlyTheChosenDiceAndNotBrokenOnes()
     {
         City();
-        Die[] dice = Resources.Load<Opponent>("Opponents/Victor").dice;
-        PhaseManager.localP1 = new Player { dice = dice };
-        PhaseManager.localP2 = new Player { dice = dice };
-        PhaseManager.opponentName = "Second player";
-        LevelManager.Instance.LoadLevel("03a_Dueling");
-        Until(() => PhaseManager.phase == PhaseManager.Phase.MULLIGAN && Active("Finish Rolling"), what: "the reroll");
+        LocalReroll();
         Player side = PhaseManager.currentTurn;
         Face(side.states[0], 5);   // broken: can't be chosen
         Face(side.states[1], 1);
@@ -419,6 +414,20 @@ public class Rules : GameTest
             return Attacking(PhaseManager.currentTurn);
         });
         Assert.Equal(new[] { side.states[1] }, rolled);
+    }
+
+    [Fact]
+    public void Mulligan_DiceChosenInADuelLeftForTheCityDoNotHoldUpTheNextReroll()
+    {
+        City();
+        LocalReroll();
+        Face(PhaseManager.currentTurn.states[1], 1);
+        Do("click " + Name(PhaseManager.currentTurn.states[1]));
+        Do("key escape");
+        Do("click City");
+        LocalReroll();
+        Do("click Finish Rolling");
+        Until(() => Attacking(PhaseManager.currentTurn), what: "the attack phase");
     }
 
     [Fact]
