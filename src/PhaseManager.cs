@@ -211,6 +211,8 @@ public class PhaseManager : MonoBehaviour {
 	}
 
 	public static void Roll() {
+		// A duel forfeited or won while this roll was waiting stays ended.
+		if (phase == Phase.ENDED) return;
 		SelectionManager.instance.CloseActionWheel();
 		SelectionManager.DeselectAll();
 		instance.dm.Stop();
@@ -238,6 +240,8 @@ public class PhaseManager : MonoBehaviour {
 			if (stoppedDice > 0) return;
 			FadeIn();
 			NextTurn(() => {
+				// A duel that ended while the dice rolled or a tutorial line showed stays ended.
+				if (phase == Phase.ENDED) return;
 				// In the initial roll, the first side's finish hands the roll to the other side.
 				// After the second side finishes, play enters the mulligan phase.
 				if (phase == Phase.INITIAL_ROLLING) {

@@ -430,6 +430,29 @@ public class Rules : GameTest
         Until(() => Attacking(PhaseManager.currentTurn), what: "the attack phase");
     }
 
+    [Theory]
+    [InlineData(false)]   // forfeited while the next roll waits to start
+    [InlineData(true)]    // forfeited during the reroll, which then finishes (as the computer's does)
+    public void Forfeit_WhileTheNextTurnIsUnderWayEndsTheDuelForGood(bool reroll)
+    {
+        if (reroll)
+        {
+            City();
+            LocalReroll();
+        }
+        else
+        {
+            LocalDuel();
+            PhaseManager.instance.FinishedAttacking();   // the pass button
+        }
+        Do("key escape");
+        Do("click Forfeit");
+        if (reroll) PhaseManager.instance.FinishRolling();
+        Engine.Step(8);
+        Assert.Equal(PhaseManager.Phase.ENDED, PhaseManager.phase);
+        Assert.False(Active("Pass"));
+    }
+
     [Fact]
     public void PlayerManager_StartsFreshSavesByNameAndLendsCopies()
     {
