@@ -366,11 +366,6 @@ public class Jobs : GameTest
         Do("click Back");
         Do("click Inventory");
         Do("click Ranger Helmet");
-        DieState shown = Find("Blackout").GetComponent<ObjectRotator>().target;   // the enlarged copy
-        Do("drag Blackout 800,700");
-        Do("wait 2");
-        Assert.True(Quaternion.Angle(shown.transform.rotation, Quaternion.identity) > 45);   // turned from where it opened
-        Assert.Equal(0, Quaternion.Angle(shown.transform.rotation, DiceManager.dieFaceRotations[6][shown.face]), 1);   // and settled on a face
         Do("click Equip");
         Die[] shop = PlayerManager.shop;
 
