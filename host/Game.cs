@@ -331,10 +331,11 @@ public static class Game
             return s.ToString();
         }
         Face face = die.currentFace;
-        s.Append(": ").Append(face.damage).Append(" dmg ").Append(face.armor).Append(" armour, ").Append(die.health).Append(" hp");
+        s.Append(": ").Append(face.damage).Append(" dmg ").Append(face.armor).Append(" armour, ")
+            .Append(face.healthObject.GetComponent<TextMeshPro>().text).Append(" hp");
         if (face.effect != "none") s.Append(", ").Append(face.effect).Append(face.effectUsed ? " (used)" : "");
         foreach (var effect in die.effects) s.Append(", ").Append(effect.effect.GetType().Name.ToLowerInvariant()).Append(' ').Append(effect.turns);
-        if (die.health <= 0) s.Append(", dead");
+        if (child("Dead Die")) s.Append(", dead");
         var roll = die.GetComponent<Rollable>();
         if (roll != null && roll.isRolling) s.Append(", rolling");
         if (SelectionManager.selectedDice.ContainsKey(die)) s.Append(", selected");
