@@ -206,8 +206,7 @@ public class Rules : GameTest
         Assert.Equal(0, shield.health);
         Assert.False(shield.isSelectable || shield.isRollable);
         Settle();
-        string side = them == PhaseManager.player ? "player" : "opponent";
-        Assert.EndsWith("5 hp, swap (used), invincible 0", Game.Show().Split('\n').Single(l => l.Contains(side + ".3 ")).TrimEnd());
+        Assert.EndsWith("5 hp, swap (used), invincible 0", Game.Show().Split('\n').Single(l => l.Contains(Name(shield) + " ")).TrimEnd());
 
         PassTurn();
         Assert.Empty(shield.effects);
