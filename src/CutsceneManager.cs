@@ -42,6 +42,8 @@ public class CutsceneManager : MonoBehaviour
 
     private Stage stage;
     private Cutscene cutscene;
+    // The name of the script running now, which Skip reads.
+    private string running;
 
     void Awake()
     {
@@ -123,11 +125,11 @@ public class CutsceneManager : MonoBehaviour
 					LevelManager.Instance.LoadLevel("02a_City");
 				};
 			}
-            cutscene.Start(cutscene.ReadScript(scenes["Default"]), callback);
+            cutscene.Start(cutscene.ReadScript(scenes[running = "Default"]), callback);
             return;
         }
 
-        cutscene.Start(cutscene.ReadScript(scenes[name]), callback);
+        cutscene.Start(cutscene.ReadScript(scenes[running = name]), callback);
     }
 
     public void OnClick()
@@ -138,7 +140,7 @@ public class CutsceneManager : MonoBehaviour
 
     public void Skip()
     {
-        var script = cutscene.ReadScript(scenes[PlayerManager.cutscene]);
+        var script = cutscene.ReadScript(scenes[running]);
         cutscene.Stop();
         // Skipping runs only the last command of the current script, which usually leads out of
         // the cutscene.

@@ -66,9 +66,10 @@ public class DieState : MonoBehaviour
         }
         set
         {
-            // The setter stores a delta, not the value, and applies it one fixed update later;
-            // reading health immediately after setting still returns the old value.
-            StartCoroutine(UpdateHealth(value - _health));
+            // The setter stores a delta from the reported health, not the value, and applies it
+            // one fixed update later; reading health immediately after setting still returns the
+            // old value.
+            StartCoroutine(UpdateHealth(value - health));
         }
     }
 
@@ -151,10 +152,11 @@ public class DieState : MonoBehaviour
             transform.localPosition = Vector3.MoveTowards(transform.localPosition, target, step);
             if (transform.localPosition.Equals(target))
             {
-                // The callback runs before the field is cleared, so a callback that starts a new
-                // Sink or Raise gets its new callback wiped by the next line.
-                callback();
+                // The field is cleared before the callback runs, so a callback that starts a new
+                // Sink or Raise keeps its new callback.
+                System.Action done = callback;
                 callback = null;
+                done();
             }
         }
     }

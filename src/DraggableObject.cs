@@ -180,7 +180,7 @@ public class DraggableObject : MonoBehaviour {
         cursor = null;
         if (targetIndicators != null) {
             foreach (GameObject indicator in targetIndicators) {
-                indicator.SetActive(false);
+                Destroy(indicator);
             }
             targetIndicators = null;
         }

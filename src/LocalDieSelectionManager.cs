@@ -30,8 +30,8 @@ public class LocalDieSelectionManager : MonoBehaviour {
         PlayerManager pmInScene = FindObjectOfType<PlayerManager>();
         if (pmInScene != null) pmInScene.SendMessage("Start");
 
-        // Both local slots hold the same PlayerManager.player object, so the currentTurn ==
-        // localP1 checks in ConfirmDice, Back and Equip are always true.
+        // Each read of PlayerManager.player gives a new copy, so the two local slots are separate
+        // players that the currentTurn == localP1 checks in ConfirmDice, Back and Equip tell apart.
         PhaseManager.localP1 = currentTurn = PlayerManager.player;
         PhaseManager.localP2 = PlayerManager.player;
 

@@ -135,11 +135,11 @@ public class SelectionManager : MonoBehaviour
 
 	public static void DeselectAll()
 	{
-		// Indicators are only hidden here, not destroyed, and the whole map is cleared afterwards.
+		// Indicators are destroyed here, and the whole map is cleared afterwards.
 		var keys = selectedDice.Keys.GetEnumerator();
 		while (keys.MoveNext())
 		{
-			selectedDice[keys.Current].SetActive(false);
+			Destroy(selectedDice[keys.Current]);
 		}
 
 		selectedDice.Clear();

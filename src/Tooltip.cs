@@ -26,6 +26,8 @@ public class Tooltip : MonoBehaviour {
 	}
 
 	private void Start() {
+		// SetActive may have built it already; the engine's own Start then builds no second one.
+		if (tooltip != null) return;
 		tooltip = Instantiate(DiceManager.instance.tooltipPrefab, tooltipCanvas.transform);
 		tooltip.SetActive(false);
 		RectTransform tooltipRect = tooltip.GetComponent<RectTransform>();

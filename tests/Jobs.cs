@@ -109,6 +109,7 @@ public class Jobs : GameTest
         Assert.Equal(0, helmet.currentFace.armor);   // broken, 3 hits against 1 armour: no overflow
         Assert.Equal(3, helmet.health);
         Assert.Equal(0, sword.currentFace.armor);    // struck back for 3
+        Assert.DoesNotContain(helmet.GetComponentsInChildren<Transform>(true), t => t.name.StartsWith("Target"));   // the drag's marks go
         Engine.Step(3);
         Assert.Equal(points + 1, Own.points);        // a point for the face broken
 

@@ -205,6 +205,7 @@ public class Rules : GameTest
         Assert.Equal(0, me.points);
         Assert.Equal(0, shield.health);
         Assert.False(shield.isSelectable || shield.isRollable);
+        shield.health = 0;   // as the angry grandmas zero a side: the invincible die keeps its health
         Settle();
         Assert.EndsWith("5 hp, swap (used), invincible 0", Game.Show().Split('\n').Single(l => l.Contains(Name(shield) + " ")).TrimEnd());
 
