@@ -40,16 +40,16 @@ public class Attack : MonoBehaviour {
     void Attacking() {
         // The move is eased in by squaring progress. At 0.25s the die has covered a quarter of the
         // path.
-        float click = System.Math.Min(time / attackDuration, 1);
-        transform.position = Vector3.Lerp(begin, end, click * click);
+        float progress = System.Math.Min(time / attackDuration, 1);
+        transform.position = Vector3.Lerp(begin, end, progress * progress);
         if (time > attackDuration) {
             Impact();
         }
     }
 
     void Returning() {
-        float click = System.Math.Min(time / returnDuration, 1);
-        transform.position = Vector3.Lerp(end, begin, click * click);
+        float progress = System.Math.Min(time / returnDuration, 1);
+        transform.position = Vector3.Lerp(end, begin, progress * progress);
         if (time > returnDuration) {
             Finish();
         }
@@ -79,19 +79,19 @@ public class Attack : MonoBehaviour {
         Damage(target.transform, Math.Min(target.currentFace.armor > 0 ? target.currentFace.armor : target.health, attacker.currentFace.damage));
         float force = attacker.currentFace.damage;
         CameraShake._instance.Shake(force, (target.transform.position - begin).normalized);
-        var impactV = UnityEngine.Object.Instantiate(DiceManager.instance.impactPrefab, target.transform);
-        var impactP = impactV.transform.position;
-        impactP.y++;
-        impactV.transform.position = impactP;
-        impactV.transform.rotation = Quaternion.identity;
+        var impactEffect = UnityEngine.Object.Instantiate(DiceManager.instance.impactPrefab, target.transform);
+        var impactPosition = impactEffect.transform.position;
+        impactPosition.y++;
+        impactEffect.transform.position = impactPosition;
+        impactEffect.transform.rotation = Quaternion.identity;
         var lifetime = 0f;
         // Keeps the effect alive until its longest system ends, which is duration plus maximum
         // start lifetime.
-        foreach (var particle in impactV.GetComponentsInChildren<ParticleSystem>()) {
+        foreach (var particle in impactEffect.GetComponentsInChildren<ParticleSystem>()) {
             var main = particle.main;
             lifetime = Mathf.Max(lifetime, main.duration + main.startLifetime.constantMax);
         }
-        UnityEngine.Object.Destroy(impactV, lifetime);
+        UnityEngine.Object.Destroy(impactEffect, lifetime);
         AudioClip[] clips = null;
         // Swords sound by the target's armor and slot. Other attackers sound by their own slot,
         // and unlisted slots use helmet sounds.
@@ -153,15 +153,15 @@ public class Attack : MonoBehaviour {
     void Damage(Transform transform, int amount) {
         // Zero damage shows no indicator.
         if (amount == 0) { return; }
-        var base_ = new GameObject("Damage Indicator");
-        base_.transform.position = transform.position + Vector3.up * 2;
-        var indicator = Instantiate(DiceManager.instance.damagePrefab, base_.transform);
+        var indicatorRoot = new GameObject("Damage Indicator");
+        indicatorRoot.transform.position = transform.position + Vector3.up * 2;
+        var indicator = Instantiate(DiceManager.instance.damagePrefab, indicatorRoot.transform);
         indicator.GetComponentInChildren<TMPro.TextMeshPro>().text = "-" + amount;
         var controller = indicator.GetComponent<Animator>().runtimeAnimatorController;
         foreach (var clip in controller.animationClips) {
             // The indicator is destroyed only when a clip with this name exists.
             if (clip.name == "Fade Out-Up") {
-                Destroy(base_, clip.length);
+                Destroy(indicatorRoot, clip.length);
                 return;
             }
         }

@@ -203,21 +203,20 @@ public class DieState : MonoBehaviour
             {
                 TutorialManager.DieKilled(() =>
                 {
-                    // The dead die belonged to the player when it is in the player's states; the
-                    // names read inverted: playerWins is true when the player lost the die.
-                    bool playerWins = Array.IndexOf(PhaseManager.player.states, this) > -1;
+                    // The dead die belonged to the player when it is in the player's states.
+                    bool playerLostDie = Array.IndexOf(PhaseManager.player.states, this) > -1;
                     Vector3 position = transform.position + Vector3.up * 5;
                     if (PointsManager.instance.rewardKillingDie)
                     {
-                        PointsManager.SpawnPoint(position, (playerWins ? PhaseManager.opponent : PhaseManager.player));
+                        PointsManager.SpawnPoint(position, (playerLostDie ? PhaseManager.opponent : PhaseManager.player));
                     }
                     if (PointsManager.instance.rewardDieKilled)
                     {
-                        PointsManager.SpawnPoint(position, (playerWins ? PhaseManager.player : PhaseManager.opponent));
+                        PointsManager.SpawnPoint(position, (playerLostDie ? PhaseManager.player : PhaseManager.opponent));
                     }
                     if (PointsManager.instance.addDeadDiceToMax)
                     {
-                        Player player = playerWins ? PhaseManager.player : PhaseManager.opponent;
+                        Player player = playerLostDie ? PhaseManager.player : PhaseManager.opponent;
                         player.maxPoints++;
                     }
                 });

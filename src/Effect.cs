@@ -52,13 +52,13 @@ public abstract class Effect
         if (amount == 0) return;
         GameObject indicator = new GameObject("Damage Indicator");
         indicator.transform.position = transform.position + Vector3.up * 2;
-        GameObject damageable = MonoBehaviour.Instantiate(DiceManager.instance.damagePrefab, indicator.transform);
-        damageable.GetComponentInChildren<TextMeshPro>().text = (amount > 0 ? "-" : "+") + Math.Abs(amount);
+        GameObject damageNumber = MonoBehaviour.Instantiate(DiceManager.instance.damagePrefab, indicator.transform);
+        damageNumber.GetComponentInChildren<TextMeshPro>().text = (amount > 0 ? "-" : "+") + Math.Abs(amount);
         if (amount <= 0)
         {
-            damageable.GetComponentInChildren<TextMeshPro>().color = Color.green;
+            damageNumber.GetComponentInChildren<TextMeshPro>().color = Color.green;
         }
-        RuntimeAnimatorController runtimeController = damageable.GetComponent<Animator>().runtimeAnimatorController;
+        RuntimeAnimatorController runtimeController = damageNumber.GetComponent<Animator>().runtimeAnimatorController;
         for (int i = 0; i < runtimeController.animationClips.Length; i++)
         {
             if (runtimeController.animationClips[i].name == "Fade Out-Up")

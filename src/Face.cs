@@ -98,12 +98,12 @@ public class Face {
 					// The owner of the broken face is the player if the state is one of the
 					// player's dice; rewardBreakingFace goes to the other side, rewardFaceBroken
 					// to the owner.
-					bool won = System.Array.IndexOf(PhaseManager.player.states, state) > -1;
+					bool playerFace = System.Array.IndexOf(PhaseManager.player.states, state) > -1;
 					Vector3 location = state.transform.position + 5f * Vector3.up;
 					if (PointsManager.instance.rewardBreakingFace)
-						PointsManager.SpawnPoint(location, won ? PhaseManager.opponent : (Player) PhaseManager.player);
+						PointsManager.SpawnPoint(location, playerFace ? PhaseManager.opponent : PhaseManager.player);
 					if (PointsManager.instance.rewardFaceBroken)
-						PointsManager.SpawnPoint(location, won ? PhaseManager.player : (Player) PhaseManager.opponent);
+						PointsManager.SpawnPoint(location, playerFace ? PhaseManager.player : PhaseManager.opponent);
 				});
 			});
 		}
@@ -123,49 +123,42 @@ public class Face {
 		// they draw over the die surface without z-fighting, with text slightly above the border.
 		Quaternion rotation = Quaternion.Euler(Die.DirectionalToRotational(faceDirection));
 
-		GameObject tmpBorder = MonoBehaviour.Instantiate(DiceManager.instance.borderPrefab, die.transform);
-		tmpBorder.transform.rotation = rotation;
-		tmpBorder.transform.localPosition = faceDirection * 0.501f;
+		border = MonoBehaviour.Instantiate(DiceManager.instance.borderPrefab, die.transform);
+		border.transform.rotation = rotation;
+		border.transform.localPosition = faceDirection * 0.501f;
 
-		GameObject tmpIcon = MonoBehaviour.Instantiate(DiceManager.instance.borderPrefab, die.transform);
-		tmpIcon.GetComponent<MeshRenderer>().material = state.die.icons.unbrokenFaceMaterial;
-		tmpIcon.transform.rotation = rotation;
-		tmpIcon.transform.localPosition = faceDirection * 0.501f;
+		icon = MonoBehaviour.Instantiate(DiceManager.instance.borderPrefab, die.transform);
+		icon.GetComponent<MeshRenderer>().material = state.die.icons.unbrokenFaceMaterial;
+		icon.transform.rotation = rotation;
+		icon.transform.localPosition = faceDirection * 0.501f;
 
-		GameObject tmpArmor = MonoBehaviour.Instantiate(DiceManager.instance.textPrefab, die.transform);
-		tmpArmor.transform.rotation = rotation;
+		armorObject = MonoBehaviour.Instantiate(DiceManager.instance.textPrefab, die.transform);
+		armorObject.transform.rotation = rotation;
 		// Offsets are in face-local space, rotated onto the face: armour top right, damage top
 		// left, effect bottom left, health top centre.
-		tmpArmor.transform.localPosition = faceDirection * 0.502f + rotation * (new Vector3(0.3f, 0.315f));
-		tmpArmor.GetComponent<TextMeshPro>().text = _armor.ToString();
+		armorObject.transform.localPosition = faceDirection * 0.502f + rotation * (new Vector3(0.3f, 0.315f));
+		armorObject.GetComponent<TextMeshPro>().text = _armor.ToString();
 
-		GameObject tmpDamage = MonoBehaviour.Instantiate(DiceManager.instance.textPrefab, die.transform);
-		tmpDamage.transform.rotation = rotation;
-		tmpDamage.transform.localPosition = faceDirection * 0.502f + rotation * (new Vector3(-0.33f, 0.315f));
-		TextMeshPro text = tmpDamage.GetComponent<TextMeshPro>();
+		damageObject = MonoBehaviour.Instantiate(DiceManager.instance.textPrefab, die.transform);
+		damageObject.transform.rotation = rotation;
+		damageObject.transform.localPosition = faceDirection * 0.502f + rotation * (new Vector3(-0.33f, 0.315f));
+		TextMeshPro text = damageObject.GetComponent<TextMeshPro>();
 		text.text = _damage.ToString();
 		text.enableCulling = false;
 
-		GameObject effectIcon = MonoBehaviour.Instantiate(DiceManager.instance.iconPrefab, die.transform);
-		effectIcon.transform.rotation = rotation;
-		effectIcon.transform.localPosition = faceDirection * 0.502f + rotation * (new Vector3(-0.315f, -0.315f));
+		effectObject = MonoBehaviour.Instantiate(DiceManager.instance.iconPrefab, die.transform);
+		effectObject.transform.rotation = rotation;
+		effectObject.transform.localPosition = faceDirection * 0.502f + rotation * (new Vector3(-0.315f, -0.315f));
 		// "none" keeps the prefab's default icon material; any other effect name must exist in the
 		// dictionary or the lookup throws.
 		if (effect != "none")
-			effectIcon.GetComponent<MeshRenderer>().material = DiceEffectsManager.effectIconsDictionary[effect];
+			effectObject.GetComponent<MeshRenderer>().material = DiceEffectsManager.effectIconsDictionary[effect];
 
-		GameObject tmpHealth = MonoBehaviour.Instantiate(DiceManager.instance.textPrefab, die.transform);
-		tmpHealth.SetActive(false);
-		tmpHealth.transform.rotation = rotation;
-		tmpHealth.transform.localPosition = faceDirection * 0.502f + rotation * (new Vector3(0, 0.315f));
-		tmpHealth.GetComponent<TextMeshPro>().text = state.health.ToString();
-
-		border = tmpBorder;
-		icon = tmpIcon;
-		armorObject = tmpArmor;
-		damageObject = tmpDamage;
-		effectObject = effectIcon;
-		healthObject = tmpHealth;
+		healthObject = MonoBehaviour.Instantiate(DiceManager.instance.textPrefab, die.transform);
+		healthObject.SetActive(false);
+		healthObject.transform.rotation = rotation;
+		healthObject.transform.localPosition = faceDirection * 0.502f + rotation * (new Vector3(0, 0.315f));
+		healthObject.GetComponent<TextMeshPro>().text = state.health.ToString();
 	}
 
 	/// <summary>

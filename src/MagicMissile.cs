@@ -21,11 +21,11 @@ public class MagicMissile : Effect
 		// Missiles launch one after another, MISSILE_DELAY apart, the first after one delay.
 		float time = MISSILE_DELAY;
 		foreach (DieState target in targets) {
-			PhaseManager.Delay(time, new System.Action(() => {
+			PhaseManager.Delay(time, () => {
 				GameObject missile = GameObject.Instantiate(DiceEffectsManager.instance.missilePrefab);
 				missile.transform.position = caster.transform.position + Vector3.up;
 				caster.StartCoroutine(Missile(missile.transform, target.transform));
-			}));
+			});
 			time += MISSILE_DELAY;
 		}
     }

@@ -24,9 +24,9 @@ public class Snipe : Effect
         }
 		float time = AddEffect(DiceEffectsManager.instance.snipePrefab, target.transform);
 		// Victory is checked only after the snipe effect has finished.
-		PhaseManager.Delay(time, new System.Action(() => {
+		PhaseManager.Delay(time, () => {
          	PhaseManager.CheckVictory();
-		}));
+		});
     }
 
 }

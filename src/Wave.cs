@@ -32,13 +32,13 @@ public class Wave : Effect
         System.Action callback = () =>
         {
             // add the lingering effects on the targets again
-            float temp = 0;
+            float addTime = 0;
             foreach (DieState target in targets)
             {
-                temp = Mathf.Max(temp, target.AddEffects());
+                addTime = Mathf.Max(addTime, target.AddEffects());
             }
             // re-enable the pass turn button
-            PhaseManager.Delay(temp, () =>
+            PhaseManager.Delay(addTime, () =>
             {
                 PhaseManager.instance.passTurnButton.GetComponent<Button>().interactable = true;
             });
