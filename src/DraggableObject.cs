@@ -144,10 +144,10 @@ public class DraggableObject : MonoBehaviour {
                 cursor.transform.position = Input.mousePosition;
             }
 
-            Vector3 d = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            Vector3 lineEnd = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             // The end point is flattened to the start's height, so the line stays level.
-            d.y = line.GetPosition(0).y;
-            line.SetPosition(1, d);
+            lineEnd.y = line.GetPosition(0).y;
+            line.SetPosition(1, lineEnd);
         } else {
             // Release: a shown line gives callback or cancel(subject, true). A subject without a
             // shown line gives cancel(subject, false). Stop always runs.

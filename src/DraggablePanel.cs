@@ -11,7 +11,7 @@ public class DraggablePanel : MonoBehaviour, IDragHandler {
         // Half the panel's overflow beyond the screen's aspect, in panel units. A 2000×1000 panel
         // on a 1600×900 screen gives (2 − 1.78) × 1000 / 2 ≈ 111. A negative value means no
         // dragging.
-        width = (rect.sizeDelta.x / rect.sizeDelta.y - (float)Screen.width / (float)Screen.height) * rect.sizeDelta.y / 2;
+        width = (rect.sizeDelta.x / rect.sizeDelta.y - (float)Screen.width / Screen.height) * rect.sizeDelta.y / 2;
 	}
 	
 	public void OnDrag (PointerEventData data) {

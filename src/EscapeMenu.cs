@@ -5,7 +5,7 @@ public delegate bool Check();
 
 public class EscapeMenu : MonoBehaviour {
 	GameObject menu;
-    DiceManager dm;
+    DiceManager diceManager;
     public GameObject[] otherUI;
     public Check canOpenMenu = () => true;
     public System.Action cancelOpen;
@@ -13,7 +13,7 @@ public class EscapeMenu : MonoBehaviour {
 	
 	void Awake () {
 		menu = GetComponentInChildren<Canvas>(true).gameObject;
-        dm = FindObjectOfType<DiceManager>();
+        diceManager = FindObjectOfType<DiceManager>();
 	}
 
     void Start() {
@@ -40,6 +40,6 @@ public class EscapeMenu : MonoBehaviour {
         menu.SetActive(!menu.activeSelf);
         // Opening pauses the game. Closing restores DiceManager's time scale, or 1 when there is
         // none.
-        Time.timeScale = this.menu.activeSelf ? 0 : this.dm == null ? 1 : dm.timeScale;
+        Time.timeScale = this.menu.activeSelf ? 0 : this.diceManager == null ? 1 : diceManager.timeScale;
 	}
 }

@@ -33,7 +33,7 @@ public class InventoryManager : MonoBehaviour
     int cols;
     int rows;
 
-    DraggableObject dm;
+    DraggableObject dragManager;
     GameObject[] inventorySlots;
     GameObject[] pages;
     GameObject[] setPages;
@@ -44,7 +44,7 @@ public class InventoryManager : MonoBehaviour
 
     private void Awake()
     {
-        dm = FindObjectOfType<DraggableObject>();
+        dragManager = FindObjectOfType<DraggableObject>();
     }
     void Start()
     {
@@ -64,9 +64,9 @@ public class InventoryManager : MonoBehaviour
         {
             states[i] = inventory[i].Init(diceContainer);
             states[i].transform.rotation = Quaternion.Euler(45, 45, 45);
-            Tooltip tt = states[i].gameObject.AddComponent<Tooltip>();
-            tt.tooltipCanvas = tooltipCanvas;
-            tt.receiveMouseInput = false;
+            Tooltip tooltip = states[i].gameObject.AddComponent<Tooltip>();
+            tooltip.tooltipCanvas = tooltipCanvas;
+            tooltip.receiveMouseInput = false;
             states[i].gameObject.AddComponent<Selectable>().callback = OpenModal;
 
             if (sets.ContainsKey(inventory[i].set)) { sets[inventory[i].set].Add(states[i]); }
@@ -77,17 +77,17 @@ public class InventoryManager : MonoBehaviour
             // plus 400 px, as a fraction of the tooltip canvas; e.g. a 1080 px canvas and 6 faces
             // give (1080 - 900 - 400) / 1080, which is negative.
             float proportionalHeight = (pixelHeight - Mathf.FloorToInt(states[i].faces.Length / 2) * 300 - 400f) / pixelHeight;
-            float ni = Camera.main.orthographicSize * 2 * proportionalHeight - 1;
+            float dieSize = Camera.main.orthographicSize * 2 * proportionalHeight - 1;
 
             // A second instance of the same die, kept hidden for the detail view so the grid copy
             // is not moved or scaled.
-            GameObject temp = inventory[i].Init(diceContainer).gameObject;
-            temp.SetActive(false);
-            temp.transform.localScale = Vector3.one * ni;
+            GameObject rotatableDie = inventory[i].Init(diceContainer).gameObject;
+            rotatableDie.SetActive(false);
+            rotatableDie.transform.localScale = Vector3.one * dieSize;
             // Layer 2 is Unity's built-in Ignore Raycast layer, so the enlarged copy does not
             // catch clicks meant for the grid.
-            temp.layer = 2;
-            rotatableDice.Add(states[i].die, temp);
+            rotatableDie.layer = 2;
+            rotatableDice.Add(states[i].die, rotatableDie);
 
             // Dice already in the player's slots get their indicator at start-up, the same way
             // Equip adds one later.
@@ -97,26 +97,25 @@ public class InventoryManager : MonoBehaviour
             }
         }
 
-        GameObject prefab = FindObjectOfType<DraggableObject>().indicatorPrefab;
-        selectedFilter = Instantiate(prefab);
+        selectedFilter = Instantiate(FindObjectOfType<DraggableObject>().indicatorPrefab);
         selectedFilter.SetActive(false);
 
         List<DieSet> setList = new List<DieSet>(sets.Keys);
         // Two sets per page, so 5 sets give 3 pages.
         setPages = new GameObject[Mathf.CeilToInt(sets.Keys.Count / 2f)];
-        Vector2 p = prevSetsPageButton.GetComponent<RectTransform>().anchoredPosition;
-        Vector2 q = nextSetsPageButton.GetComponent<RectTransform>().anchoredPosition;
-        float f = canvas.GetComponent<Canvas>().scaleFactor;
+        Vector2 prevPosition = prevSetsPageButton.GetComponent<RectTransform>().anchoredPosition;
+        Vector2 nextPosition = nextSetsPageButton.GetComponent<RectTransform>().anchoredPosition;
+        float scaleFactor = canvas.GetComponent<Canvas>().scaleFactor;
         // Button positions are canvas units; multiplying by the scale factor turns them into
         // pixels before projecting into the world at depth 10.
-        Vector3 pw = Camera.main.ScreenToWorldPoint(new Vector3(p.x * f, p.y * f, 10));
-        Vector3 qw = Camera.main.ScreenToWorldPoint(new Vector3(q.x * f, q.y * f, 10));
-        pw.z += Camera.main.orthographicSize;
+        Vector3 prevWorldPosition = Camera.main.ScreenToWorldPoint(new Vector3(prevPosition.x * scaleFactor, prevPosition.y * scaleFactor, 10));
+        Vector3 nextWorldPosition = Camera.main.ScreenToWorldPoint(new Vector3(nextPosition.x * scaleFactor, nextPosition.y * scaleFactor, 10));
+        prevWorldPosition.z += Camera.main.orthographicSize;
         Dictionary<DieState, DieSet> setStates = new Dictionary<DieState, DieSet>();
         for (int i = 0; i < setPages.Length; i++)
         {
             setPages[i] = new GameObject("Page " + i);
-            setPages[i].transform.localPosition = pw + Vector3.down * 10;
+            setPages[i].transform.localPosition = prevWorldPosition + Vector3.down * 10;
             setPages[i].SetActive(false);
             // The bound on 2 * i + j stops the last page short when the number of sets is odd.
             for (int j = 0; j < 2 && 2 * i + j < sets.Keys.Count; j++)
@@ -127,7 +126,7 @@ public class InventoryManager : MonoBehaviour
                 dieObj.name = set.name;
                 // Both set dice sit in the gap between the two page buttons, at one third and two
                 // thirds of the way.
-                dieObj.transform.localPosition = new Vector3(0, 0, (qw.z - pw.z) * (1 + j) / 3);
+                dieObj.transform.localPosition = new Vector3(0, 0, (nextWorldPosition.z - prevWorldPosition.z) * (1 + j) / 3);
                 dieObj.GetComponent<MeshRenderer>().material.color = set.color;
                 dieObj.GetComponent<Rigidbody>().isKinematic = true;
                 dieObj.AddComponent<Selectable>().callback = (state) =>
@@ -150,10 +149,9 @@ public class InventoryManager : MonoBehaviour
                 GameObject count = Instantiate(diceSetCountPrefab, dieObj.transform);
                 // The count is always written against 5, whatever the set's real size.
                 count.GetComponentInChildren<TextMeshPro>().text = sets[set].Count + " / 5";
-                Quaternion quaternion = Quaternion.Euler(Die.DirectionalToRotational(Vector3.up));
                 GameObject outerBorder = Instantiate(DiceManager.instance.borderPrefab, dieObj.transform);
                 outerBorder.GetComponent<MeshRenderer>().material = set.inventoryIcon;
-                outerBorder.transform.rotation = quaternion;
+                outerBorder.transform.rotation = Quaternion.Euler(Die.DirectionalToRotational(Vector3.up));
                 outerBorder.transform.localPosition = Vector3.up * .501f;
             }
         }
@@ -163,35 +161,35 @@ public class InventoryManager : MonoBehaviour
         prevSetsPageButton.interactable = false;
         nextSetsPageButton.interactable = setPages.Length > 1;
 
-        dm.isValidSubject = (gameObject) =>
+        dragManager.isValidSubject = (gameObject) =>
         {
             DieState state = gameObject.GetComponent<DieState>();
             // Inventory dice and set dice can be dragged, but the player's own slot dice cannot.
             return state != null && (Array.IndexOf(player.states, state) == -1 || setStates.Keys.Contains(state));
         };
-        dm.isValidTarget = (subject, target) =>
+        dragManager.isValidTarget = (subject, target) =>
         {
             DieState targetState = target.GetComponent<DieState>();
             return (targetState != null && Array.IndexOf(player.states, targetState) > -1) || target == glyph;
         };
-        dm.getTargetTransform = (subject, target) =>
+        dragManager.getTargetTransform = (subject, target) =>
         {
             DieState state = subject.GetComponent<DieState>();
             // A set die has no die of its own, so it targets the slots of every die of that set in
             // the inventory.
             if (state.die == null)
             {
-                List<DieState> websOrSwapts = sets[setStates[state]];
-                Transform[] ts = new Transform[websOrSwapts.Count];
-                for (int i = 0; i < websOrSwapts.Count; i++)
+                List<DieState> setDice = sets[setStates[state]];
+                Transform[] targets = new Transform[setDice.Count];
+                for (int i = 0; i < setDice.Count; i++)
                 {
-                    ts[i] = player.states[(int)websOrSwapts[i].die.slot].transform;
+                    targets[i] = player.states[(int)setDice[i].die.slot].transform;
                 }
-                return ts;
+                return targets;
             }
             return new Transform[] { player.states[(int)state.die.slot].transform };
         };
-        dm.callback = (subject, target) =>
+        dragManager.callback = (subject, target) =>
         {
             selected = subject.GetComponent<DieState>();
             if (selected.die == null)
@@ -318,17 +316,17 @@ public class InventoryManager : MonoBehaviour
         float horizontalMargin = 2 * Camera.main.orthographicSize * Camera.main.aspect * left / canvas.sizeDelta.x + (screenWidth - (1 + diceSpacing) * cols) / 2;
         float verticalMargin = 2 * Camera.main.orthographicSize * bottom / canvas.sizeDelta.y + Camera.main.orthographicSize / 2;
         Vector3 containerOffset = diceContainerOffset;
-        containerOffset.x += Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0)).x + horizontalMargin + diceSpacing / 2;
-        containerOffset.z += Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0)).z + verticalMargin + diceSpacing / 2;
+        containerOffset.x += Camera.main.ScreenToWorldPoint(Vector3.zero).x + horizontalMargin + diceSpacing / 2;
+        containerOffset.z += Camera.main.ScreenToWorldPoint(Vector3.zero).z + verticalMargin + diceSpacing / 2;
         diceContainer.transform.position = containerOffset;
         for (int i = 0; i < states.Length; i++)
         {
             float pixelHeight = tooltipCanvas.GetComponent<RectTransform>().rect.height;
             float proportionalHeight = (pixelHeight - Mathf.FloorToInt(states[i].faces.Length / 2) * 300 - 400f) / pixelHeight;
-            float ni = Camera.main.orthographicSize * 2 * proportionalHeight - 1;
+            float dieSize = Camera.main.orthographicSize * 2 * proportionalHeight - 1;
             // Places the enlarged die so its top edge lies half a unit under the space kept for
             // the tooltip.
-            float dist = (proportionalHeight * 2 - 1) * Camera.main.orthographicSize - .5f - ni / 2;
+            float dist = (proportionalHeight * 2 - 1) * Camera.main.orthographicSize - .5f - dieSize / 2;
             rotatableDice[states[i].die].transform.position = new Vector3(0, 0, dist);
         }
     }
@@ -377,8 +375,8 @@ public class InventoryManager : MonoBehaviour
         player.states[slot].GetComponent<Tooltip>().receiveMouseInput = false;
         player.states[slot].gameObject.AddComponent<Selectable>().callback = OpenModal;
         PlayerManager.player = player;
-        // Slot 4 plays the weapon sound and all other slots the armour sound.
-        SoundsManager.PlaySound(slot == 4 ? SoundsManager.instance.equipWeaponSounds : SoundsManager.instance.equipArmorSounds, Vector3.zero);
+        // The sword slot plays the weapon sound and all other slots the armour sound.
+        SoundsManager.PlaySound(slot == (int)Die.Slot.Sword ? SoundsManager.instance.equipWeaponSounds : SoundsManager.instance.equipArmorSounds, Vector3.zero);
         Equipped(player.dice[slot], selected.gameObject);
     }
     void Equipped(Die die, GameObject gameObject)
@@ -389,10 +387,10 @@ public class InventoryManager : MonoBehaviour
         {
             renderer.Clear();
         }
-        FixedPosition temp = circle.AddComponent<FixedPosition>();
-        temp.position = gameObject.transform.position;
+        FixedPosition fixedPosition = circle.AddComponent<FixedPosition>();
+        fixedPosition.position = gameObject.transform.position;
         // Locks the indicator flat, whatever the spinning die under it does.
-        temp.rotation = Quaternion.Euler(0, 0, 0);
+        fixedPosition.rotation = Quaternion.identity;
     }
 
     public void NextPage()

@@ -14,7 +14,7 @@ public class LocalDieSelectionManager : MonoBehaviour {
     DieState[] states;
     DieState selected;
     int cols, rows;
-    DraggableObject dm;
+    DraggableObject dragManager;
     GameObject[] inventorySlots, pages;
     int page;
     public float minMargin = 0.5f, diceSpacing = 0.75f;
@@ -23,12 +23,12 @@ public class LocalDieSelectionManager : MonoBehaviour {
     public float rotSpeed;
 
     void Awake () {
-        dm = FindObjectOfType<DraggableObject>();
+        dragManager = FindObjectOfType<DraggableObject>();
     }
 
     void Start () {
-        PlayerManager pmInScene = FindObjectOfType<PlayerManager>();
-        if (pmInScene != null) pmInScene.SendMessage("Start");
+        PlayerManager playerManager = FindObjectOfType<PlayerManager>();
+        if (playerManager != null) playerManager.SendMessage("Start");
 
         // Each read of PlayerManager.player gives a new copy, so the two local slots are separate
         // players that the currentTurn == localP1 checks in ConfirmDice, Back and Equip tell apart.
@@ -87,26 +87,26 @@ public class LocalDieSelectionManager : MonoBehaviour {
             rotatableDice.Add(states[i].die, rotatableDie);
         }
 
-        dm.isValidSubject = (GameObject gameObject) => {
+        dragManager.isValidSubject = (GameObject gameObject) => {
             DieState state = gameObject.GetComponent<DieState>();
             // Only inventory dice can be dragged. Dice already shown in the current player's slots
             // are rejected as subjects.
             return state != null && System.Array.IndexOf(currentTurn.states, state) == -1;
         };
 
-        dm.isValidTarget = (subject, target) => {
+        dragManager.isValidTarget = (subject, target) => {
             DieState state = target.GetComponent<DieState>();
             return (state != null && System.Array.IndexOf(currentTurn.states, state) > -1) || target == glyphP1 || target == glyphP2;
         };
 
-        dm.getTargetTransform = (subject, target) => {
+        dragManager.getTargetTransform = (subject, target) => {
             var state = subject.GetComponent<DieState>();
             // A die always goes into the slot index given by its own slot value, whatever target
             // it was dropped on.
             return new Transform[]{ currentTurn.states[(int)state.die.slot].transform };
         };
 
-        dm.callback = (subject, target) => {
+        dragManager.callback = (subject, target) => {
             selected = subject.GetComponent<DieState>();
             Equip();
         };
@@ -124,7 +124,7 @@ public class LocalDieSelectionManager : MonoBehaviour {
 
         for (int i = 0; i < rows; i++) {
             for (int j = 0; j < cols; j++) {
-                inventorySlots[i * cols + j] = Instantiate(inventorySlotPrefab, diceContainer.transform) as GameObject;
+                inventorySlots[i * cols + j] = Instantiate(inventorySlotPrefab, diceContainer.transform);
                 inventorySlots[i * cols + j].transform.localPosition = new Vector3(0.5f + j * (1 + diceSpacing), -1, i * -(1 + diceSpacing));
             }
         }

@@ -522,11 +522,11 @@ public class SelectionManager : MonoBehaviour
 		RectTransform selectorRect = faceSelector.GetComponent<RectTransform>();
 		// The selector height grows by 300 for every three faces. For example, 6 faces gives
 		// 2*300+100 = 700.
-		selectorRect.sizeDelta = new Vector2(selectorRect.sizeDelta.x, Mathf.FloorToInt((float)actionWheelTarget.faces.Length/3f) * 300 + 100);
+		selectorRect.sizeDelta = new Vector2(selectorRect.sizeDelta.x, Mathf.FloorToInt(actionWheelTarget.faces.Length/3f) * 300 + 100);
 
 		// The first half of the faces goes in the top row, left to right. The second half goes in
 		// the bottom row in reverse order, so opposite faces line up in columns.
-		for (int i = 0; i < Mathf.FloorToInt((float)actionWheelTarget.faces.Length/2f); i++)
+		for (int i = 0; i < Mathf.FloorToInt(actionWheelTarget.faces.Length/2f); i++)
 		{
 			Tooltip.TooltipFace tooltipFace = Tooltip.CreateFace(actionWheelTarget,faceSelector,i,new Vector3(-300 + i * 300f,-200f,0f));
 			tooltipFace.face.GetComponent<Image>().raycastTarget = true;
@@ -548,7 +548,7 @@ public class SelectionManager : MonoBehaviour
 			});
 		}
 
-		for (int i = Mathf.FloorToInt((float)actionWheelTarget.faces.Length/2f); i < actionWheelTarget.faces.Length; i++)
+		for (int i = Mathf.FloorToInt(actionWheelTarget.faces.Length/2f); i < actionWheelTarget.faces.Length; i++)
 		{
 			Tooltip.TooltipFace tooltipFace = Tooltip.CreateFace(actionWheelTarget,faceSelector,i,new Vector3(-300 + (actionWheelTarget.faces.Length - 1 - i) * 300f,-500f,0f));
 			tooltipFace.face.GetComponent<Image>().raycastTarget = true;

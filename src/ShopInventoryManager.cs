@@ -150,28 +150,28 @@ public class ShopInventoryManager : MonoBehaviour {
     for (int i = 0; i < dice.Length; i++) {
       states[i] = dice[i].Init(diceContainer);
       states[i].transform.rotation = Quaternion.Euler(45, 45, 45);
-      Tooltip t = states[i].gameObject.AddComponent<Tooltip>();
-      t.tooltipCanvas = tooltipCanvas;
-      t.receiveMouseInput = false;
+      Tooltip tooltip = states[i].gameObject.AddComponent<Tooltip>();
+      tooltip.tooltipCanvas = tooltipCanvas;
+      tooltip.receiveMouseInput = false;
       states[i].gameObject.AddComponent<Selectable>().callback = (DieState state) => {
         OpenModal(state);
       };
-      float h = tooltipCanvas.GetComponent<RectTransform>().rect.height;
+      float tooltipHeight = tooltipCanvas.GetComponent<RectTransform>().rect.height;
       // Canvas height reserved for the tooltip: 300 per pair of faces plus 400. For 6 faces with a
       // canvas height of 2000, that is 3*300+400=1300, so slotSize=0.35; with orthographicSize 5
       // the enlarged die is 10*0.35-1=2.5 units.
-      float faces = Mathf.FloorToInt(states[i].faces.Length / 2) * 300 + 400;
-      float slotSize = (h - faces) / h;
-      float height = Camera.main.orthographicSize * 2 * slotSize - 1;
+      float tooltipSpace = Mathf.FloorToInt(states[i].faces.Length / 2) * 300 + 400;
+      float slotSize = (tooltipHeight - tooltipSpace) / tooltipHeight;
+      float dieSize = Camera.main.orthographicSize * 2 * slotSize - 1;
 
       // A second Init of the same die, so the modal copy is a separate object from the grid die.
       // Layer 2 is Unity's built-in Ignore Raycast layer.
-      GameObject assist = dice[i].Init(diceContainer).gameObject;
-      assist.SetActive(false);
-      assist.transform.localScale = (Vector3.one * (height));
-      assist.layer = 2;
+      GameObject rotatableDie = dice[i].Init(diceContainer).gameObject;
+      rotatableDie.SetActive(false);
+      rotatableDie.transform.localScale = Vector3.one * dieSize;
+      rotatableDie.layer = 2;
       // Keyed by Die, so a Die appearing twice in the shop would throw on Add.
-      rotatableDice.Add(states[i].die, assist);
+      rotatableDice.Add(states[i].die, rotatableDie);
     }
     // Captured before UpdateCamera moves the container, because UpdateCamera adds its offsets to
     // this base position rather than to the current one.
@@ -275,19 +275,19 @@ public class ShopInventoryManager : MonoBehaviour {
     float yMargin = minMargin + (boxHeight - (1 + diceSpacing) * rows) / 2;
 
     Vector3 position = diceContainerOffset;
-    position.x += Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0)).x + xMargin + diceSpacing / 2;
+    position.x += Camera.main.ScreenToWorldPoint(Vector3.zero).x + xMargin + diceSpacing / 2;
     position.z += 5 - yMargin - diceSpacing;
     diceContainer.transform.position = position;
 
     for (int i = 0; i < states.Length; i++) {
-      float h = tooltipCanvas.GetComponent<RectTransform>().rect.height;
-      float faces = Mathf.FloorToInt(states[i].faces.Length / 2) * 300 + 400;
-      float slotSize = (h - faces) / h;
-      float height = Camera.main.orthographicSize * 2 * slotSize - 1;
+      float tooltipHeight = tooltipCanvas.GetComponent<RectTransform>().rect.height;
+      float tooltipSpace = Mathf.FloorToInt(states[i].faces.Length / 2) * 300 + 400;
+      float slotSize = (tooltipHeight - tooltipSpace) / tooltipHeight;
+      float dieSize = Camera.main.orthographicSize * 2 * slotSize - 1;
 
       // Places each enlarged die's centre vertically in the area left above the tooltip, using the
       // same slotSize as in Start.
-      float offset = ((slotSize * 2) - 1) * Camera.main.orthographicSize - 0.5f - height / 2;
+      float offset = ((slotSize * 2) - 1) * Camera.main.orthographicSize - 0.5f - dieSize / 2;
       rotatableDice[states[i].die].transform.position = new Vector3(0, 5, offset);
     }
   }
@@ -301,8 +301,8 @@ public class ShopInventoryManager : MonoBehaviour {
     // The rotator drives the enlarged copy, not the grid die.
     blackout.GetComponent<ObjectRotator>().target = rotatableDice[state.die].GetComponent<DieState>();
 
-    Tooltip t = state.GetComponent<Tooltip>();
-    t.SetActive(true);
+    Tooltip tooltip = state.GetComponent<Tooltip>();
+    tooltip.SetActive(true);
     rotatableDice[state.die].SetActive(true);
     rotatableDice[state.die].transform.rotation = Quaternion.identity;
     selected = state;
@@ -313,13 +313,13 @@ public class ShopInventoryManager : MonoBehaviour {
     }
     goldDisplay.transform.parent.SetAsLastSibling();
 
-    // True when the die is absent from the inventory, meaning it is still for sale.
-    bool inInventory = System.Array.IndexOf(PlayerManager.inventory, state.die) == -1;
+    // The die is still for sale while it is absent from the inventory.
+    bool forSale = System.Array.IndexOf(PlayerManager.inventory, state.die) == -1;
     bool affordable = PlayerManager.gold >= state.die.cost;
     // sideButtons must hold at least 3 entries: index 1 is the buy button and index 2 shows the
     // cost.
-    sideButtons[1].GetComponent<Button>().interactable = inInventory && affordable;
-    sideButtons[1].GetComponentInChildren<TextMeshProUGUI>().text = !inInventory ? "Sold Out" : (affordable ? "Buy" : "Can't Afford");
+    sideButtons[1].GetComponent<Button>().interactable = forSale && affordable;
+    sideButtons[1].GetComponentInChildren<TextMeshProUGUI>().text = !forSale ? "Sold Out" : (affordable ? "Buy" : "Can't Afford");
     sideButtons[2].GetComponentInChildren<TextMeshProUGUI>().text = state.die.cost.ToString();
   }
 

@@ -42,25 +42,24 @@ public class Tooltip : MonoBehaviour {
 
 		GameObject name = Instantiate(DiceManager.instance.tooltipTextPrefab, tooltip.transform);
 		RectTransform nameTransform = name.GetComponent<RectTransform>();
-		Vector2 keeptheY = nameTransform.anchoredPosition;
-		nameTransform.anchoredPosition = new Vector2(keeptheY.x, -100);
+		Vector2 namePosition = nameTransform.anchoredPosition;
+		nameTransform.anchoredPosition = new Vector2(namePosition.x, -100);
 		TextMeshProUGUI nameTMP = name.GetComponent<TextMeshProUGUI>();
 		nameTMP.text = state.die.name;
 		nameTMP.fontSize = (int) (nameTMP.fontSize * 1.5f);
 		GameObject health = Instantiate(DiceManager.instance.tooltipTextPrefab, tooltip.transform);
 		nameTransform = health.GetComponent<RectTransform>();
-		keeptheY = nameTransform.anchoredPosition;
-		nameTransform.anchoredPosition = new Vector2(keeptheY.x, -225);
+		namePosition = nameTransform.anchoredPosition;
+		nameTransform.anchoredPosition = new Vector2(namePosition.x, -225);
 		nameTMP = health.GetComponent<TextMeshProUGUI>();
 		nameTMP.text = state.health.ToString();
 		nameTMP.fontSize = (int) (nameTMP.fontSize * 1.5f);
 		tooltipHealth = health;
 
 		faces = new TooltipFace[state.faces.Length];
-		int i;
 		// First half of the faces go in the top row left to right; the second half fills the
 		// bottom row right to left, so face i sits above face Length-1-i.
-		for (i = 0; i < state.faces.Length / 2; i++)
+		for (int i = 0; i < state.faces.Length / 2; i++)
 			CreateFace(i, new Vector3(-300 + i * 300, -450, 0));
 		for (int j = state.faces.Length / 2; j < state.faces.Length; j++)
 			CreateFace(j, new Vector3(-300 + (state.faces.Length - 1 - j) * 300, -750, 0));
@@ -115,13 +114,13 @@ public class Tooltip : MonoBehaviour {
 		if (!receiveMouseInput) return;
 		if (Input.mousePosition != lastMousePos) {
 			lastMousePos = Input.mousePosition;
-			RectTransform triangle = tooltip.GetComponent<RectTransform>();
+			RectTransform tooltipRect = tooltip.GetComponent<RectTransform>();
 			// Pivot flips so the panel hangs below the cursor in the top half of the screen and
 			// rises above it in the bottom half.
 			if (Input.mousePosition.y > Screen.height / 2)
-				triangle.pivot = new Vector2(0.5f, 1f);
+				tooltipRect.pivot = new Vector2(0.5f, 1f);
 			else
-				triangle.pivot = new Vector2(0.5f, 0f);
+				tooltipRect.pivot = new Vector2(0.5f, 0f);
 			tooltip.transform.position = Input.mousePosition;
 		}
 	}
