@@ -65,15 +65,15 @@ public class CutsceneManager : MonoBehaviour
         chatMessage.text = string.Empty;
 
         // Load puppets
-        var p = JSONNode.Parse(puppets.text) as JSONObject;
+        var puppetsJson = JSONNode.Parse(puppets.text) as JSONObject;
 
-        foreach (var key in p)
+        foreach (var key in puppetsJson)
             actors.Add(key.Key, key.Value.ToString());
 
         // Load cutscenes
-        var s = JSONNode.Parse(cutscenes.text) as JSONObject;
+        var cutscenesJson = JSONNode.Parse(cutscenes.text) as JSONObject;
 
-        foreach (var key in s)
+        foreach (var key in cutscenesJson)
             scenes.Add(key.Key, key.Value.ToString());
 
         // Initialize and register commands
@@ -154,13 +154,13 @@ public class CutsceneManager : MonoBehaviour
 
     public static T GetComponentInParents<T>(GameObject startObject) where T : Component
     {
-        T m_OutComponent = null;
+        T found = null;
         // Each ancestor found overwrites the last, so the topmost match is returned. If none is
         // found, the result is null.
         for (Transform t = startObject.transform; t; t = t.parent)
         {
-            m_OutComponent = t.GetComponent<T>() ?? m_OutComponent;
+            found = t.GetComponent<T>() ?? found;
         }
-        return m_OutComponent;
+        return found;
     }
 }

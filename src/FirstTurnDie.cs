@@ -70,9 +70,9 @@ public class FirstTurnDie : MonoBehaviour {
 							PhaseManager.Delay(6 / DiceManager.instance.diceReturnSpeed * DiceManager.instance.timeScale, () => {
 								// Turn goes to the opponent when face is below 3, otherwise to the
 								// player.
-								Player turn = face < 3 ? PhaseManager.opponent : (Player) PhaseManager.player;
+								Player turn = face < 3 ? PhaseManager.opponent : PhaseManager.player;
 								PhaseManager.currentTurn = turn; PhaseManager.firstTurn = turn;
-								PhaseManager.stoppedDice = PhaseManager.currentTurn.Roll(); // local
+								PhaseManager.rollingDice = PhaseManager.currentTurn.Roll(); // local
 								Destroy(gameObject);
 							});
 						});

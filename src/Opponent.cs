@@ -23,15 +23,15 @@ public class Opponent : ScriptableObject {
         if (PhaseManager.phase == PhaseManager.Phase.ENDED) { return; }
         // The chosen logic calls this when done, which queues the computer's next action after
         // castDelay.
-        var thanks = new System.Action(() => {
+        System.Action next = () => {
             PhaseManager.Delay(OpponentsManager.instance.castDelay, () => { PhaseManager.computer.Act(); });
-        });
+        };
         // The first logic whose check passes acts and ends this turn. A throwing logic is logged
         // and skipped. If none applies, attacking ends.
         for (int i = 0; i < logics.Length; i++) {
             try {
                 if (logics[i].CheckValid()) {
-                    logics[i].Act(thanks);
+                    logics[i].Act(next);
                     return;
                 }
             } catch (System.Exception e) {

@@ -62,12 +62,12 @@ public class PhaseManager : MonoBehaviour {
 	/// Counts the dice still settling in the current roll. StoppedRolling decrements it, and the
 	/// turn only moves on when it reaches zero.
 	/// </summary>
-	public static int stoppedDice;
-	DraggableObject dm;
+	public static int rollingDice;
+	DraggableObject dragManager;
 
 	void Awake() {
 		instance = this;
-		dm = FindObjectOfType<DraggableObject>();
+		dragManager = FindObjectOfType<DraggableObject>();
 	}
 
 	void Start() {
@@ -89,17 +89,17 @@ public class PhaseManager : MonoBehaviour {
 
 		// A die can start a drag only during its owner's attack phase and only while no dice are
 		// selected for rerolling.
-		dm.isValidSubject = gameObject => {
+		dragManager.isValidSubject = gameObject => {
 			if (gameObject.GetComponent<DieState>() != null && IsPlayerTurn(true) && SelectionManager.selectedDice.Count == 0) return true;
 			if (SelectionManager.IsDraggable(gameObject)) {
-				dm.cursor = gameObject.transform.GetChild(0).gameObject;
-				dm.checkUI = false;
+				dragManager.cursor = gameObject.transform.GetChild(0).gameObject;
+				dragManager.checkUI = false;
 				return true;
 			}
 			return false;
 		};
 
-		dm.isValidTarget = (subject, target) => {
+		dragManager.isValidTarget = (subject, target) => {
 			DieState targetState = target.GetComponent<DieState>();
 			if (subject.GetComponent<DieState>() != null) {
 				// A die dragged onto an enemy die is a direct attack. The target must be living
@@ -115,7 +115,7 @@ public class PhaseManager : MonoBehaviour {
 			);
 		};
 
-		dm.getSubjectPosition = subject => {
+		dragManager.getSubjectPosition = subject => {
 			if (SelectionManager.IsAction(subject)) {
 				Vector3 worldPosition = Camera.main.ScreenToWorldPoint(subject.transform.position);
 				// Keeps the projected point just above the table plane so the drag cursor does not
@@ -126,7 +126,7 @@ public class PhaseManager : MonoBehaviour {
 			return subject.transform.position + Vector3.up * 0.499f;
 		};
 
-		dm.callback = (subject, target) => {
+		dragManager.callback = (subject, target) => {
 			if (subject.GetComponent<DieState>() != null) {
 				if (target.GetComponent<DieState>() != null) {
 					Attack(SelectionManager.actionWheelTarget, target.GetComponent<DieState>());
@@ -141,14 +141,13 @@ public class PhaseManager : MonoBehaviour {
 				SelectionManager.caster = SelectionManager.actionWheelTarget;
 				SelectionManager.SelectEffectTarget(target.GetComponent<DieState>());
 			}
-			dm.checkUI = true;
+			dragManager.checkUI = true;
 		};
 
-		dm.cancel = (subject, dragged) => {
-			SelectionManager instance = SelectionManager.instance;
+		dragManager.cancel = (subject, dragged) => {
 			if (dragged) {
 				if (SelectionManager.selectedDice.Count == 0) {
-					instance.CloseActionWheel();
+					SelectionManager.instance.CloseActionWheel();
 				}
 				if (subject.GetComponent<Selectable>() != null) {
 					subject.GetComponent<Selectable>().onDown = true;
@@ -166,7 +165,7 @@ public class PhaseManager : MonoBehaviour {
 					}
 				}
 			}
-			dm.checkUI = true;
+			dragManager.checkUI = true;
 		};
 
 		var menu = FindObjectOfType<EscapeMenu>();
@@ -215,29 +214,29 @@ public class PhaseManager : MonoBehaviour {
 		if (phase == Phase.ENDED) return;
 		SelectionManager.instance.CloseActionWheel();
 		SelectionManager.DeselectAll();
-		instance.dm.Stop();
+		instance.dragManager.Stop();
 		phase = Phase.ROLLING;
 		// Roll returns how many dice are in motion. Zero means nothing will call StoppedRolling,
 		// so it is called here to advance the turn.
-		stoppedDice = currentTurn.Roll();
-		if (stoppedDice <= 0) instance.StoppedRolling();
+		rollingDice = currentTurn.Roll();
+		if (rollingDice <= 0) instance.StoppedRolling();
 		FadeAway();
 	}
 
 	public void StoppedRolling() {
-		stoppedDice--;
-		if (stoppedDice <= 0) {
-			// Dice that land cocked are counted as rolling again. They are reset once their
+		rollingDice--;
+		if (rollingDice <= 0) {
+			// Dice that land cocked are counted as rolling again. They are thrown once their
 			// removed effects finish animating, so the turn waits for their rerolls.
 			DieState[] cocked = currentTurn.states.Where(state => state.gameObject.GetComponent<Rollable>().isCocked).ToArray();
-			stoppedDice += cocked.Length;
+			rollingDice += cocked.Length;
 			float maxDuration = 0f;
 			foreach (DieState state in cocked) maxDuration = Mathf.Max(maxDuration, state.RemoveEffects());
 			Delay(maxDuration, () => {
-				foreach (DieState state in cocked) state.gameObject.GetComponent<Rollable>().Reset();
+				foreach (DieState state in cocked) state.gameObject.GetComponent<Rollable>().Roll();
 			});
 
-			if (stoppedDice > 0) return;
+			if (rollingDice > 0) return;
 			FadeIn();
 			NextTurn(() => {
 				// A duel that ended while the dice rolled or a tutorial line showed stays ended.
@@ -248,7 +247,7 @@ public class PhaseManager : MonoBehaviour {
 					if (currentTurn == firstTurn) {
 						currentTurn = firstTurn == player ? opponent : player;
 						FadeAway();
-						stoppedDice = currentTurn.Roll();
+						rollingDice = currentTurn.Roll();
 					} else {
 						phase = Phase.MULLIGAN;
 						instance.separator.SetActive(true);
@@ -304,14 +303,14 @@ public class PhaseManager : MonoBehaviour {
 	public static void CheckVictory() {
 		// A side loses when none of its dice has an armored face left. The player side is checked
 		// first, so if both sides lose at once, the result is the player's defeat.
-		bool playerWins = true;
+		bool sideLost = true;
 		for (int i = 0; i < player.states.Length; i++) {
 			if (player.states[i].hasArmoredFace) {
-				playerWins = false;
+				sideLost = false;
 				break;
 			}
 		}
-		if (playerWins) {
+		if (sideLost) {
 			if (computer == null) {
 				instance.localVersusEndedIndicator.SetActive(true);
 				instance.localVersusEndedIndicator.GetComponentInChildren<TextMeshProUGUI>().text = "Second Player Won!";
@@ -323,14 +322,14 @@ public class PhaseManager : MonoBehaviour {
 			return;
 		}
 
-		playerWins = true;
+		sideLost = true;
 		for (int i = 0; i < opponent.states.Length; i++) {
 			if (opponent.states[i].hasArmoredFace) {
-				playerWins = false;
+				sideLost = false;
 				break;
 			}
 		}
-		if (playerWins) {
+		if (sideLost) {
 			if (computer == null) {
 				instance.localVersusEndedIndicator.SetActive(true);
 				instance.localVersusEndedIndicator.GetComponentInChildren<TextMeshProUGUI>().text = "First Player Won!";
@@ -348,10 +347,10 @@ public class PhaseManager : MonoBehaviour {
 		var enumerator = SelectionManager.selectedDice.Keys.GetEnumerator();
 		// Only the selected dice are rerolled. If none are selected, StoppedRolling is called
 		// directly so the mulligan still ends.
-		stoppedDice = SelectionManager.selectedDice.Count;
-		while (enumerator.MoveNext()) enumerator.Current.gameObject.GetComponent<Rollable>().Reset();
+		rollingDice = SelectionManager.selectedDice.Count;
+		while (enumerator.MoveNext()) enumerator.Current.gameObject.GetComponent<Rollable>().Roll();
 		SelectionManager.DeselectAll();
-		if (stoppedDice == 0) instance.StoppedRolling();
+		if (rollingDice == 0) instance.StoppedRolling();
 		FadeAway();
 	}
 

@@ -34,10 +34,9 @@ public class Player {
   */
   public static Player Create(string[] dice) {
     // states is left null until Init is called.
-    Player ret = new Player {
+    return new Player {
       dice = DiceManager.Get(dice)
     };
-    return ret;
   }
 
   /*
@@ -73,11 +72,11 @@ public class Player {
     for (int i = 0; i < dice.Length; i++) {
       states[i] = dice[i].Init(parent);
       states[i].gameObject.transform.localPosition = dicePositions[i] * DiceManager.instance.glyphDiceDistance;
-      Rollable r = states[i].gameObject.AddComponent<Rollable>();
-      r.originalPosition = dicePositions[i] * DiceManager.instance.glyphDiceDistance;
-      Tooltip t = states[i].gameObject.AddComponent<Tooltip>();
-      t.tooltipCanvas = SelectionManager.instance.tooltipCanvas;
-      t.receiveMouseInput = false;
+      Rollable rollable = states[i].gameObject.AddComponent<Rollable>();
+      rollable.originalPosition = dicePositions[i] * DiceManager.instance.glyphDiceDistance;
+      Tooltip tooltip = states[i].gameObject.AddComponent<Tooltip>();
+      tooltip.tooltipCanvas = SelectionManager.instance.tooltipCanvas;
+      tooltip.receiveMouseInput = false;
       states[i].gameObject.AddComponent<Selectable>().callback = state => {
         if (PhaseManager.IsPlayerTurn()) {
           SelectionManager.SelectDie(state);
@@ -90,24 +89,24 @@ public class Player {
     Rolls all of the dice for the Player
   */
   public int Roll() {
-    float decrement = 0;
+    float delay = 0;
     // Only rollable dice are rolled, and the returned count covers only those.
     DieState[] states = this.states.Where(state => state.isRollable).ToArray();
     foreach(DieState state in states) {
       // The roll waits for the longest effect-removal animation among the rolled dice.
-      decrement = Mathf.Max(decrement, state.RemoveEffects());
+      delay = Mathf.Max(delay, state.RemoveEffects());
     }
-    PhaseManager.Delay(decrement, () => {
+    PhaseManager.Delay(delay, () => {
       for (int i = 0; i < states.Length; i++) {
         DieState state = states[i];
         foreach (Face face in state.faces) {
           face.effectUsed = false;
         }
-        Rollable r = state.gameObject.GetComponent<Rollable>();
+        Rollable rollable = state.gameObject.GetComponent<Rollable>();
         // Position is taken from die.slot, not from the array index, and lifted one unit above the
         // board.
-        r.GetComponent<Rollable>().originalPosition = dicePositions[(int) state.die.slot] * DiceManager.instance.glyphDiceDistance + Vector3.up;
-        r.GetComponent<Rollable>().Reset();
+        rollable.originalPosition = dicePositions[(int) state.die.slot] * DiceManager.instance.glyphDiceDistance + Vector3.up;
+        rollable.Roll();
       }
     });
     return states.Length;

@@ -80,7 +80,7 @@ public class Rollable : MonoBehaviour {
 	/// <summary>
 	/// Rolls the <c>Die</c>.
 	/// </summary>
-	public void Reset() {
+	public void Roll() {
 		// The throw waits until the die has been raised; the tooltip is hidden because it is not
 		// shown while rolling.
 		state.Raise(() => {
