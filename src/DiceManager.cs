@@ -65,8 +65,8 @@ public class DiceManager : MonoBehaviour
         // sides, and only 6-sided dice are defined.
         if (dieFaces.Count == 0)
         {
-            // Map die side counts to diceValues array that carries rotations for each side
-            dieFaces.Add(6, new Vector3[] {new Vector3(0, 1, 0), new Vector3(0, 0, 1), new Vector3(1, 0, 0), new Vector3(-1, 0, 0), new Vector3(0, 0, -1), new Vector3(0, -1, 0)});
+            // Map die side counts to the local direction each face points in
+            dieFaces.Add(6, new Vector3[] {Vector3.up, Vector3.forward, Vector3.right, Vector3.left, Vector3.back, Vector3.down});
         }
 
         // Rotation values to apply to die to lay it perfectly flat.
@@ -122,7 +122,7 @@ public class DiceManager : MonoBehaviour
         return list;
     }
 
-    // This is used by Dice.cs. Kind of pulls double duty as enum, array, and rotation checker for specific die sides
+    // This is used by Die.cs, Rollable.cs and FirstTurnDie.cs. Kind of pulls double duty as enum, array, and rotation checker for specific die sides
     public static Dictionary<int, Vector3[]> dieFaces = new Dictionary<int, Vector3[]>();
 
     public static Dictionary<int, Quaternion[]> dieFaceRotations = new Dictionary<int, Quaternion[]>();
