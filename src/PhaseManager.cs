@@ -467,13 +467,13 @@ public class PhaseManager : MonoBehaviour {
 	IEnumerator Mulligan() {
 		// The computer rerolls a random count from zero up to one less than its die count, picking
 		// distinct dice. Zero means it keeps every die.
-		int i = Random.Range(0, currentTurn.states.Length);
-		while (i > 0) {
+		int rerolls = Random.Range(0, currentTurn.states.Length);
+		while (rerolls > 0) {
 			yield return new WaitForSeconds(0.5f);
 			DieState die = null;
 			while (die == null || SelectionManager.selectedDice.ContainsKey(die)) die = currentTurn.states[Random.Range(0, currentTurn.states.Length)];
 			SelectionManager.SelectDie(die);
-			i--;
+			rerolls--;
 		}
 		yield return new WaitForSeconds(0.5f);
 		FinishRolling();
